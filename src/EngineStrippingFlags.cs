@@ -1,0 +1,10 @@
+namespace AlreTro
+{
+    /// <summary>
+    /// Engine stripping settings passed with --engine-stripping-flag.
+    /// </summary>
+    public enum EngineStrippingFlags
+    {
+        None
+    }
+}

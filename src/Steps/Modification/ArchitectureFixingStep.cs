@@ -1,0 +1,9 @@
+namespace AlreTro.Steps.Modification
+{
+    /// <summary>
+    /// Folds what the target architecture decides.
+    /// </summary>
+    public class ArchitectureFixingStep
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace AlreTro.Steps.Modification
+{
+    /// <summary>
+    /// Removes branches to the next instruction.
+    /// </summary>
+    public class CleanupEmptyBranchesStep
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace AlreTro.Steps.Modification
+{
+    /// <summary>
+    /// Removes locals that no instruction uses.
+    /// </summary>
+    public class CleanupUnusedLocalsStep
+    {
+    }
+}

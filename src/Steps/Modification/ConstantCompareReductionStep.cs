@@ -1,0 +1,9 @@
+namespace AlreTro.Steps.Modification
+{
+    /// <summary>
+    /// Folds comparisons of constants.
+    /// </summary>
+    public class ConstantCompareReductionStep
+    {
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for the linker engine.
+using Mono.Cecil;
+using Unity.Cecil.Awesome;
+
+namespace Mono.Linker.Steps
+{
+    /// <summary>
+    /// Records every type as derived from each of its base classes, and hands each interface
+    /// implementation to MapInterface.
+    /// </summary>
+    public class TypeMapStep : BaseStep
+    {
+        protected override void ProcessAssembly(AssemblyDefinition assembly)
+        {
+            foreach (var type in assembly.AllDefinedTypes())
+            {
+                for (var baseType = type.BaseType?.Resolve(); baseType != null; baseType = baseType.BaseType?.Resolve())
+                    Annotations.AddDerived(baseType, type);
+                foreach (var iface in type.Interfaces)
+                {
+                    var resolved = iface.InterfaceType.Resolve();
+                    if (resolved != null)
+                        MapInterface(type, iface, resolved);
+                }
+            }
+        }
+
+        protected virtual void MapInterface(TypeDefinition type, InterfaceImplementation iface, TypeDefinition resolvedInterface)
+        {
+        }
+    }
+}
