@@ -9,7 +9,6 @@ namespace AlreTro
     /// <summary>
     /// Declares every command-line option, written as its kebab-case name (--include-assembly for IncludeAssembly).
     /// </summary>
-    [ProgramOptions]
     public class LinkerOptions
     {
         public string[] IncludeAssembly;

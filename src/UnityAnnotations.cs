@@ -8,8 +8,7 @@ using Mono.Linker;
 namespace AlreTro
 {
     /// <summary>
-    /// The engine's annotations plus the stub actions, the methods whose bodies marking left
-    /// unparsed, and the interface implementors the type map records.
+    /// The engine's annotations plus stub actions, stubbed methods and interface implementors.
     /// </summary>
     public class UnityAnnotations : AnnotationStore
     {

@@ -11,8 +11,7 @@ using Unity.IL2CPP.Common.Profiles;
 namespace AlreTro
 {
     /// <summary>
-    /// The link context with the settings the driver reads from the options, the references
-    /// that did not resolve, and the logger that every message goes through.
+    /// The link context with the driver's settings, unresolved references and logger.
     /// </summary>
     public class UnityLinkContext : LinkContext, IDisposable
     {

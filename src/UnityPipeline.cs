@@ -5,8 +5,7 @@ using Mono.Linker.Steps;
 namespace AlreTro
 {
     /// <summary>
-    /// The pipeline with the insertion points the driver uses: root and resolution steps before
-    /// the references are loaded, steps before marking and before output.
+    /// The pipeline with the driver's insertion points around loading, marking and output.
     /// </summary>
     public class UnityPipeline : Pipeline
     {

@@ -49,7 +49,7 @@ namespace AlreTro.Tests
             var outDir = Linker.NewDir();
             var (exit, _) = Linker.Run("--include-assembly=" + Linker.Example, "-d", Linker.ExampleDir, "--out=" + outDir);
             Assert.Equal(0, exit);
-            Assert.NotNull(Linker.Type(Path.Combine(outDir, "Example.dll"), "Game"));
+            Assert.NotNull(Linker.Type(outDir, "Game"));
         }
 
         [Theory]

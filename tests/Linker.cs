@@ -20,11 +20,10 @@ namespace AlreTro.Tests
 
         public static (int Exit, string Output) Run(params string[] args)
         {
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true, WorkingDirectory = NewDir() };
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = NewDir() };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "AlreTro.dll"));
             args.ToList().ForEach(start.ArgumentList.Add);
             using var process = Process.Start(start);
-            process.StandardInput.Close();
             var error = process.StandardError.ReadToEndAsync();
             var output = process.StandardOutput.ReadToEnd() + error.Result;
             process.WaitForExit();
@@ -32,7 +31,7 @@ namespace AlreTro.Tests
         }
 
         /// <summary>
-        /// Links the example with its public members as roots into a new directory.
+        /// Links the example, its public members the roots, into a new directory.
         /// </summary>
         public static (int Exit, string Output, string Out) Link(params string[] args)
         {
@@ -43,7 +42,8 @@ namespace AlreTro.Tests
 
         public static ModuleDefinition Read(string file) => ModuleDefinition.ReadModule(file);
 
-        public static TypeDefinition Type(string file, string name) => Read(file).GetType(name.Contains('.') ? name : "Example." + name);
+        public static TypeDefinition Type(string outDir, string name, string assembly = "Example") =>
+            Read(Path.Combine(outDir, assembly + ".dll")).GetType(name.Contains('.') ? name : "Example." + name);
 
         public static string[] Members(TypeDefinition type) =>
             type.Methods.Select(m => m.Name).Concat(type.Fields.Select(f => f.Name)).Concat(type.Properties.Select(p => p.Name)).ToArray();

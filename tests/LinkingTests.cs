@@ -11,39 +11,31 @@ namespace AlreTro.Tests
     public class LinkingTests
     {
         [Theory]
-        [InlineData("--include-assembly=", true)]
-        [InlineData("--include-public-assembly=", false)]
-        [InlineData("--include-unity-root-assembly=", true)]
-        public void RootsAreAllOrOnlyPublicMembers(string option, bool all)
+        [InlineData("--include-assembly=", "--verbose", true)]
+        [InlineData("--include-public-assembly=", "--verbose", false)]
+        [InlineData("--include-unity-root-assembly=", "--verbose", true)]
+        [InlineData("--include-unity-root-assembly=", "--unity-root-strategy=public", false)]
+        public void RootsAreAllOrOnlyPublicMembers(string option, string strategy, bool all)
         {
             var outDir = Linker.NewDir();
-            var (exit, _) = Linker.Run(option + Linker.Example, "-d", Linker.ExampleDir, "--out=" + outDir);
-            var game = Linker.Type(Path.Combine(outDir, "Example.dll"), "Game");
-            Assert.Equal(0, exit);
-            Assert.Contains("Unreferenced", Linker.Members(game));
-            Assert.Equal(all, Linker.Members(game).Contains("NotPublic"));
-            Assert.Equal(all, Linker.Type(Path.Combine(outDir, "Example.dll"), "Square") != null);
-        }
-
-        [Fact]
-        public void UnityRootStrategyPublicRootsOnlyPublicMembers()
-        {
-            var (_, _, outDir) = Linker.Link("--include-unity-root-assembly=" + Linker.Example, "--unity-root-strategy=public");
-            Assert.Null(Linker.Type(Path.Combine(outDir, "Example.dll"), "Square"));
+            Assert.Equal(0, Linker.Run(option + Linker.Example, strategy, "-d", Linker.ExampleDir, "--out=" + outDir).Exit);
+            var game = Linker.Members(Linker.Type(outDir, "Game"));
+            Assert.Contains("Unreferenced", game);
+            Assert.Equal(all, game.Contains("NotPublic"));
+            Assert.Equal(all, Linker.Type(outDir, "Square") != null);
         }
 
         [Fact]
         public void MarkingKeepsWhatIsReachedAndSweepRemovesTheRest()
         {
             var (exit, _, outDir) = Linker.Link();
-            var file = Path.Combine(outDir, "Example.dll");
             Assert.Equal(0, exit);
-            Assert.Equal(new[] { "Sides", "Finalize", ".ctor" }, Linker.Members(Linker.Type(file, "Circle")));
-            Assert.Equal(new[] { "Sides", ".ctor" }, Linker.Members(Linker.Type(file, "Shape")));
-            Assert.Null(Linker.Type(file, "Square"));
-            Assert.True(Linker.Type(file, "Circle").IsSealed);
-            Assert.False(Linker.Type(file, "Shape").IsSealed);
-            var value = Linker.Type(file, "Holder").Properties.Single();
+            Assert.Equal(new[] { "Sides", "Finalize", ".ctor" }, Linker.Members(Linker.Type(outDir, "Circle")));
+            Assert.Equal(new[] { "Sides", ".ctor" }, Linker.Members(Linker.Type(outDir, "Shape")));
+            Assert.Null(Linker.Type(outDir, "Square"));
+            Assert.True(Linker.Type(outDir, "Circle").IsSealed);
+            Assert.False(Linker.Type(outDir, "Shape").IsSealed);
+            var value = Linker.Type(outDir, "Holder").Properties.Single();
             Assert.Null(value.SetMethod);
             Assert.NotNull(value.GetMethod);
         }
@@ -51,8 +43,7 @@ namespace AlreTro.Tests
         [Fact]
         public void NoSweepKeepsEverything()
         {
-            var (_, _, outDir) = Linker.Link("--no-sweep");
-            Assert.NotNull(Linker.Type(Path.Combine(outDir, "Example.dll"), "Square"));
+            Assert.NotNull(Linker.Type(Linker.Link("--no-sweep").Out, "Square"));
         }
 
         [Fact]
@@ -60,34 +51,31 @@ namespace AlreTro.Tests
         {
             var input = Path.Combine(Linker.NewDir(), "Example.dll");
             File.Copy(Linker.Example, input);
-            var outDir = Linker.NewDir();
-            var (failed, output) = Linker.Run("--include-public-assembly=" + input, "--out=" + outDir);
+            var (failed, output) = Linker.Run("--include-public-assembly=" + input, "--out=" + Linker.NewDir());
             Assert.Equal(1, failed);
             Assert.Contains("Failed to resolve", output);
-            Assert.Equal(0, Linker.Run("--include-public-assembly=" + input, "--out=" + outDir, "--skip-unresolved").Exit);
+            Assert.Equal(0, Linker.Run("--include-public-assembly=" + input, "--out=" + Linker.NewDir(), "--skip-unresolved").Exit);
         }
 
         [Fact]
         public void ActionsChooseWhatIsWritten()
         {
-            var (_, _, outDir) = Linker.Link("--user-action=copy", "--additional-action=skip,UnityEngine", "--core-action=link");
+            var (exit, _, outDir) = Linker.Link("--user-action=copy", "--additional-action=skip,UnityEngine", "--core-action=link");
+            Assert.Equal(0, exit);
             Assert.Equal(File.ReadAllBytes(Linker.Example), File.ReadAllBytes(Path.Combine(outDir, "Example.dll")));
             Assert.False(File.Exists(Path.Combine(outDir, "UnityEngine.dll")));
-            Assert.True(File.Exists(Path.Combine(outDir, "mscorlib.dll")));
+            Assert.NotNull(Linker.Type(outDir, "System.Object", "mscorlib"));
         }
 
         [Fact]
         public void OutputsListPInvokesAndGetNewOrDeterministicModuleIds()
         {
             var list = Path.Combine(Linker.NewDir(), "pinvokes.txt");
-            var mvid = Linker.Read(Linker.Example).Mvid;
-            var mvids = new[] { new[] { "--output-pinvokes=" + list }, new[] { "--new-mvid" }, new[] { "--deterministic-mvid" }, new[] { "--deterministic-mvid" } }
-                .Select(a => Linker.Read(Path.Combine(Linker.Link(a).Out, "Example.dll")).Mvid).ToArray();
+            var mvids = new[] { "--output-pinvokes=" + list, "--new-mvid", "--deterministic-mvid", "--deterministic-mvid" }
+                .Select(a => Linker.Type(Linker.Link(a).Out, "Game").Module.Mvid).ToArray();
             Assert.Contains("native Native System.Int32 Example.Game::Native()", File.ReadAllText(list));
-            Assert.Equal(mvid, mvids[0]);
-            Assert.NotEqual(mvid, mvids[1]);
-            Assert.NotEqual(mvid, mvids[2]);
-            Assert.Equal(mvids[2], mvids[3]);
+            Assert.Equal(Linker.Read(Linker.Example).Mvid, mvids[0]);
+            Assert.Equal(3, mvids.Append(Linker.Read(Linker.Example).Mvid).Distinct().Count());
         }
 
         [Fact]

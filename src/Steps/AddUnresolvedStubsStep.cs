@@ -2,14 +2,11 @@ using System.Linq;
 using Mono.Cecil;
 using Mono.Linker;
 using Mono.Linker.Steps;
-using Unity.Cecil.Awesome;
 
 namespace AlreTro.Steps
 {
     /// <summary>
-    /// Gives the output what the unresolved references need: each missing type, in the assembly
-    /// its reference names, and each missing method, with a body that throws. An assembly that
-    /// could not be found is created empty and linked.
+    /// Gives the output each missing type and method the unresolved references name, methods throwing.
     /// </summary>
     public class AddUnresolvedStubsStep : BaseStep
     {
@@ -62,17 +59,6 @@ namespace AlreTro.Steps
             if (type == null)
             {
                 type = new TypeDefinition(reference.Namespace, reference.Name, TypeAttributes.Public | TypeAttributes.BeforeFieldInit, module.TypeSystem.Object);
-                // A type that some type implements is an interface.
-                if (Context.GetAssemblies().SelectMany(a => a.AllDefinedTypes()).Any(t => t.Interfaces.Any(i => i.InterfaceType.FullName == reference.FullName)))
-                {
-                    type.Attributes = TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract;
-                    type.BaseType = null;
-                }
-                else if (reference.IsValueType)
-                {
-                    type.BaseType = module.ImportReference(new TypeReference("System", "ValueType", module, module.TypeSystem.CoreLibrary));
-                    type.IsSealed = true;
-                }
                 module.Types.Add(type);
             }
             return type;

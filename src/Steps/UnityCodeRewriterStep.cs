@@ -7,8 +7,7 @@ using Unity.Cecil.Awesome;
 namespace AlreTro.Steps
 {
     /// <summary>
-    /// After the sweep, rewrites each kept body that still refers to a swept member, as a body
-    /// marking did not parse may, into one that throws.
+    /// Makes each kept body that refers to a swept member throw instead.
     /// </summary>
     public class UnityCodeRewriterStep : BaseStep
     {

@@ -3,8 +3,7 @@ using Mono.Linker.Steps;
 namespace AlreTro.Steps
 {
     /// <summary>
-    /// Loads the references of the input assemblies; the root and resolution steps are placed
-    /// before it.
+    /// Loads the references of the inputs; root and resolution steps go before it.
     /// </summary>
     public class UnityLoadReferencesStep : LoadReferencesStep
     {

@@ -8,8 +8,7 @@ using Mono.Linker.Steps;
 namespace AlreTro.Steps
 {
     /// <summary>
-    /// The engine's mark step with the program's marking rules: it creates the extensions and
-    /// asks them at each hook, in order; the first that decides a question wins.
+    /// The engine's mark step asking the program's marking extensions at each hook.
     /// </summary>
     public class UnityMarkStep : MarkStep, IMarkStepCallbacks
     {

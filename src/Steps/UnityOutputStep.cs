@@ -8,8 +8,7 @@ using Unity.Cecil.Awesome;
 namespace AlreTro.Steps
 {
     /// <summary>
-    /// Writes the assemblies by their action, and the kept P/Invoke methods to the file
-    /// --output-pinvokes names, one "module entry-point method" line each.
+    /// Writes the assemblies, and the kept P/Invoke methods to --output-pinvokes.
     /// </summary>
     public class UnityOutputStep : OutputStep
     {

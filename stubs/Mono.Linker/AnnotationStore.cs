@@ -6,8 +6,7 @@ using Mono.Cecil;
 namespace Mono.Linker
 {
     /// <summary>
-    /// Marked, processed and instantiated items, each assembly's action, and the derived types
-    /// the type map records.
+    /// Marked, processed and instantiated items, assembly actions and derived types.
     /// </summary>
     public class AnnotationStore
     {

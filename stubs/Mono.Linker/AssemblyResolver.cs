@@ -4,8 +4,7 @@ using Mono.Cecil;
 namespace Mono.Linker
 {
     /// <summary>
-    /// Mono.Cecil's resolver ("." and "bin" are its default search directories) that returns null
-    /// for an assembly it cannot find, so that marking decides what an unresolved reference means.
+    /// Mono.Cecil's resolver (search dirs "." and "bin"), null for a missing assembly.
     /// </summary>
     public class AssemblyResolver : DefaultAssemblyResolver
     {

@@ -7,8 +7,7 @@ using Mono.Cecil;
 namespace Mono.Linker
 {
     /// <summary>
-    /// The loaded assemblies and their actions, the annotations, the resolver, the tracer, the
-    /// optimizations and the warning settings of one link.
+    /// The assemblies, actions, annotations, resolver, tracer and warnings of one link.
     /// </summary>
     public class LinkContext
     {

@@ -8,24 +8,17 @@ namespace Mono.Linker
     /// </summary>
     public class OptimizationsSettings
     {
-        CodeOptimizations _global = CodeOptimizations.Sealer | CodeOptimizations.IPConstantPropagation | CodeOptimizations.UnreachableBodies;
-        readonly Dictionary<string, CodeOptimizations> _perAssembly = new Dictionary<string, CodeOptimizations>();
-
-        public void Enable(CodeOptimizations optimizations, string assemblyName) => Set(optimizations, assemblyName, true);
-
-        public void Disable(CodeOptimizations optimizations, string assemblyName) => Set(optimizations, assemblyName, false);
-
-        public bool IsEnabled(CodeOptimizations optimization, string assemblyName) =>
-            ((assemblyName != null && _perAssembly.TryGetValue(assemblyName, out var value) ? value : _global) & optimization) != 0;
-
-        void Set(CodeOptimizations optimizations, string assemblyName, bool on)
+        readonly Dictionary<string, CodeOptimizations> _settings = new Dictionary<string, CodeOptimizations>
         {
-            var current = assemblyName == null || !_perAssembly.TryGetValue(assemblyName, out var value) ? _global : value;
-            current = on ? current | optimizations : current & ~optimizations;
-            if (assemblyName == null)
-                _global = current;
-            else
-                _perAssembly[assemblyName] = current;
-        }
+            [""] = CodeOptimizations.Sealer | CodeOptimizations.IPConstantPropagation | CodeOptimizations.UnreachableBodies
+        };
+
+        public void Enable(CodeOptimizations optimizations, string assemblyName) => _settings[assemblyName ?? ""] = Get(assemblyName) | optimizations;
+
+        public void Disable(CodeOptimizations optimizations, string assemblyName) => _settings[assemblyName ?? ""] = Get(assemblyName) & ~optimizations;
+
+        public bool IsEnabled(CodeOptimizations optimization, string assemblyName) => (Get(assemblyName) & optimization) != 0;
+
+        CodeOptimizations Get(string assemblyName) => _settings.TryGetValue(assemblyName ?? "", out var value) ? value : _settings[""];
     }
 }

@@ -21,10 +21,6 @@ namespace NiceIO
 
         public string FileName => Path.GetFileName(_path);
 
-        public NPath Parent => new NPath(Path.GetDirectoryName(Path.GetFullPath(_path)));
-
-        public bool Exists() => File.Exists(_path) || Directory.Exists(_path);
-
         public NPath MakeAbsolute() => new NPath(Path.GetFullPath(_path));
 
         public NPath Combine(params string[] parts) => new NPath(Path.Combine(_path, Path.Combine(parts)));
@@ -47,13 +43,7 @@ namespace NiceIO
 
         public NPath EnsureParentDirectoryExists()
         {
-            Parent.CreateDirectory();
-            return this;
-        }
-
-        public NPath CreateDirectory()
-        {
-            Directory.CreateDirectory(_path);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_path)));
             return this;
         }
 

@@ -7,8 +7,7 @@ using System.Reflection;
 namespace Unity.Options
 {
     /// <summary>
-    /// Parses --name, --name=value and --name value. Array options take repeated or comma-separated
-    /// values, List options one whole value each time; enums are parsed by name.
+    /// Parses --name[=value]; arrays take comma lists, List options one value per use.
     /// </summary>
     public static class OptionsParser
     {
@@ -73,7 +72,7 @@ namespace Unity.Options
         public static void DisplayHelp(Assembly assembly)
         {
             Console.WriteLine("Options:");
-            foreach (var type in assembly.GetTypes().Where(t => t.IsDefined(typeof(ProgramOptionsAttribute), false)))
+            foreach (var type in assembly.GetTypes().Where(t => t.Name.EndsWith("Options") && t.GetFields().Length > 0))
             {
                 foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
                     Console.WriteLine("  " + OptionsFormatter.NameFor<object>(field.Name) + (field.FieldType == typeof(bool) ? "" : "=<" + field.FieldType.Name + ">"));

@@ -3,8 +3,7 @@ using Mono.Cecil;
 namespace AlreTro.Steps.Marking
 {
     /// <summary>
-    /// A marking rule. The mark step asks each extension at every hook; a Should* hook that
-    /// returns true decides with its value, false leaves the decision to the next one.
+    /// A marking rule: the first extension whose Should* hook returns true decides with its value.
     /// </summary>
     public class BaseMarkStepExtension
     {

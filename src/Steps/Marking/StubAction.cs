@@ -1,8 +1,7 @@
 namespace AlreTro.Steps.Marking
 {
     /// <summary>
-    /// Whether a method's body is replaced by a stub: never, always, or only while nothing uses
-    /// the method.
+    /// Whether a method's body is stubbed: never, always, or while nothing uses it.
     /// </summary>
     public enum StubAction
     {

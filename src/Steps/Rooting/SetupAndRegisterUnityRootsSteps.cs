@@ -6,9 +6,7 @@ using NiceIO;
 namespace AlreTro.Steps.Rooting
 {
     /// <summary>
-    /// Registers, after itself, a root step for each --include-unity-root-assembly. The
-    /// --unity-root-strategy "all" (the default) roots every type and member, "public" only the
-    /// public and family ones.
+    /// Registers a root step per root assembly; strategy "all" (default) or "public" members.
     /// </summary>
     public class SetupAndRegisterUnityRootsSteps : BaseStep
     {

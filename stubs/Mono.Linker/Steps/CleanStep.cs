@@ -6,8 +6,7 @@ using Unity.Cecil.Awesome;
 namespace Mono.Linker.Steps
 {
     /// <summary>
-    /// Clears accessors that the sweep removed, then removes properties left with none and
-    /// events left without add or remove.
+    /// Drops swept accessors, then properties left with none and events without add or remove.
     /// </summary>
     public class CleanStep : BaseStep
     {

@@ -4,8 +4,7 @@ using Mono.Cecil;
 namespace Mono.Linker.Steps
 {
     /// <summary>
-    /// Resolves the references of every loaded assembly, and of those it loads, through the
-    /// context's resolver. A reference that is not found stays unresolved for marking to report.
+    /// Resolves the references of every loaded assembly, transitively.
     /// </summary>
     public class LoadReferencesStep : BaseStep
     {

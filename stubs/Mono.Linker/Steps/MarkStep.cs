@@ -51,7 +51,12 @@ namespace Mono.Linker.Steps
                     MarkType(type.BaseType, type);
                     MarkGenericParameters(type);
                     if (type.IsValueType)
+                    {
+                        // A value type's layout needs its instance fields; an enum keeps its values.
                         Annotations.MarkInstantiated(type);
+                        foreach (var field in type.Fields.Where(f => !f.IsStatic || type.IsEnum))
+                            Mark(field, type);
+                    }
                     MarkMethod(type.Methods.FirstOrDefault(m => m.IsConstructor && m.IsStatic), type);
                     if (type.FullName == "System.Object" && ShouldMarkSystemObjectFinalize())
                         MarkMethod(type.Methods.FirstOrDefault(m => m.Name == "Finalize"), type);
@@ -149,18 +154,19 @@ namespace Mono.Linker.Steps
         }
 
         /// <summary>
-        /// The methods a virtual method overrides or implements, matched by name and parameter count.
+        /// The methods a virtual method overrides or implements: explicitly, or by name and parameter count.
         /// </summary>
         IEnumerable<MethodDefinition> GetBaseMethods(MethodDefinition method)
         {
-            var found = method.Overrides.Select(o => Resolve(o, m => m.Resolve()));
+            var found = Enumerable.Empty<MethodDefinition>();
             for (var type = method.DeclaringType; type != null; type = Resolve(type.BaseType, t => t?.Resolve()))
             {
                 found = found.Concat(type.Interfaces.Select(i => Resolve(i.InterfaceType, t => t.Resolve())).Where(i => i != null).SelectMany(i => i.Methods));
                 if (type != method.DeclaringType)
                     found = found.Concat(type.Methods.Where(m => m.IsVirtual));
             }
-            return found.Where(m => m != null && m.Name == method.Name && m.Parameters.Count == method.Parameters.Count);
+            return found.Where(m => m.Name == method.Name && m.Parameters.Count == method.Parameters.Count)
+                .Concat(method.Overrides.Select(o => Resolve(o, m => m.Resolve())).Where(m => m != null));
         }
 
         void MarkGenericParameters(IGenericParameterProvider provider)
@@ -275,7 +281,10 @@ namespace Mono.Linker.Steps
             var attributeType = MarkType(attribute.AttributeType, reason);
             var named = attribute.Properties.Concat(attribute.Fields).ToArray();
             foreach (var argument in attribute.ConstructorArguments.Concat(named.Select(n => n.Argument)))
+            {
+                MarkType(argument.Type, reason);
                 MarkType(argument.Value as TypeReference, reason);
+            }
             foreach (var argument in named.Where(_ => attributeType != null))
             {
                 MarkMethod(attributeType.Properties.FirstOrDefault(p => p.Name == argument.Name)?.SetMethod, reason);

@@ -5,8 +5,7 @@ using Mono.Cecil;
 namespace Mono.Linker.Steps
 {
     /// <summary>
-    /// Writes each Link assembly as swept, copies each Copy assembly unchanged, and writes no
-    /// Skip assembly.
+    /// Writes Link assemblies as swept and Copy ones unchanged; Skip ones not at all.
     /// </summary>
     public class OutputStep : BaseStep
     {

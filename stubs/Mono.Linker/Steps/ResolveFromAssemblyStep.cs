@@ -1,11 +1,11 @@
 // Stand-in for the linker engine.
+using System.Linq;
 using Mono.Cecil;
 
 namespace Mono.Linker.Steps
 {
     /// <summary>
-    /// Loads an input assembly and marks its types and members as roots: all of them, or only the
-    /// public and family ones.
+    /// Loads an input assembly and roots all, or the public and family, types and members.
     /// </summary>
     public class ResolveFromAssemblyStep : BaseStep
     {
@@ -32,32 +32,19 @@ namespace Mono.Linker.Steps
 
         void MarkType(TypeDefinition type)
         {
-            if (_visibility == RootVisibility.PublicAndFamily && !(type.IsPublic || type.IsNestedPublic || type.IsNestedFamily || type.IsNestedFamilyOrAssembly))
+            if (!Visible(type.IsPublic || type.IsNestedPublic || type.IsNestedFamily || type.IsNestedFamilyOrAssembly))
                 return;
             Root(type);
-            foreach (var method in type.Methods)
-            {
-                if (_visibility == RootVisibility.Any || method.IsPublic || method.IsFamily || method.IsFamilyOrAssembly)
-                    Root(method);
-            }
-            foreach (var field in type.Fields)
-            {
-                if (_visibility == RootVisibility.Any || field.IsPublic || field.IsFamily || field.IsFamilyOrAssembly)
-                    Root(field);
-            }
-            foreach (var property in type.Properties)
-            {
-                if (_visibility == RootVisibility.Any || Annotations.IsMarked(property.GetMethod ?? property.SetMethod))
-                    Root(property);
-            }
-            foreach (var evt in type.Events)
-            {
-                if (_visibility == RootVisibility.Any || Annotations.IsMarked(evt.AddMethod))
-                    Root(evt);
-            }
+            // Properties and events follow their accessors.
+            foreach (var method in type.Methods.Where(m => Visible(m.IsPublic || m.IsFamily || m.IsFamilyOrAssembly)))
+                Root(method);
+            foreach (var field in type.Fields.Where(f => Visible(f.IsPublic || f.IsFamily || f.IsFamilyOrAssembly)))
+                Root(field);
             foreach (var nested in type.NestedTypes)
                 MarkType(nested);
         }
+
+        bool Visible(bool publicOrFamily) => _visibility == RootVisibility.Any || publicOrFamily;
 
         void Root(object item)
         {

@@ -6,8 +6,7 @@ using Unity.Cecil.Awesome;
 namespace Mono.Linker.Steps
 {
     /// <summary>
-    /// Seals each marked, non-abstract class of a Link assembly from which no kept type derives,
-    /// where the Sealer optimization is on.
+    /// Seals each marked class of a Link assembly that no kept type derives from.
     /// </summary>
     public class SealerStep : BaseStep
     {

@@ -7,8 +7,7 @@ using Mono.Collections.Generic;
 namespace Mono.Linker.Steps
 {
     /// <summary>
-    /// Removes from each assembly whose action is Link every unmarked type, member, interface
-    /// implementation and custom attribute. Nothing is removed in no-sweep mode.
+    /// Removes from Link assemblies what is not marked, unless in no-sweep mode.
     /// </summary>
     public class SweepStep : BaseStep
     {

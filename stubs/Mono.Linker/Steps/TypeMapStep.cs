@@ -5,8 +5,7 @@ using Unity.Cecil.Awesome;
 namespace Mono.Linker.Steps
 {
     /// <summary>
-    /// Records every type as derived from each of its base classes, and hands each interface
-    /// implementation to MapInterface.
+    /// Records each type as derived from its base classes and maps its interfaces.
     /// </summary>
     public class TypeMapStep : BaseStep
     {
