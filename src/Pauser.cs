@@ -9,6 +9,8 @@ namespace AlreTro
     {
         public static void Pause(NPath output)
         {
+            System.Console.WriteLine("Paused, output in " + output + ": press Enter to go on.");
+            System.Console.ReadLine();
         }
     }
 }

@@ -71,5 +71,13 @@ namespace AlreTro.Tests
             Assert.Contains(error, output);
             Assert.Empty(Directory.GetFiles(outDir));
         }
+
+        [Fact]
+        public void PausesHoldBeforeAndAfterTheRun()
+        {
+            var (exit, output, outDir) = Linker.Link("--enable-pause", "--enable-exit-pause");
+            Assert.Equal(0, exit);
+            Assert.Equal(3, output.Split("Paused, output in " + outDir + ": press Enter").Length);
+        }
     }
 }

@@ -20,10 +20,11 @@ namespace AlreTro.Tests
 
         public static (int Exit, string Output) Run(params string[] args)
         {
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = NewDir() };
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true, WorkingDirectory = NewDir() };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "AlreTro.dll"));
             args.ToList().ForEach(start.ArgumentList.Add);
             using var process = Process.Start(start);
+            process.StandardInput.Close();
             var error = process.StandardError.ReadToEndAsync();
             var output = process.StandardOutput.ReadToEnd() + error.Result;
             process.WaitForExit();
