@@ -1,3 +1,4 @@
+using System;
 using NiceIO;
 
 namespace AlreTro
@@ -9,8 +10,8 @@ namespace AlreTro
     {
         public static void Pause(NPath output)
         {
-            System.Console.WriteLine("Paused, output in " + output + ": press Enter to go on.");
-            System.Console.ReadLine();
+            Console.WriteLine("Paused, output in " + output + ": press Enter to go on.");
+            Console.ReadLine();
         }
     }
 }
