@@ -89,7 +89,7 @@ namespace AlreTro
                 return 1;
             }
 
-            return 0;
+            return _exitCodeFromArgumentParsing;
         }
 
         public void RunDriverWithoutErrorHandling(ILogger customLogger = null)
@@ -134,9 +134,10 @@ namespace AlreTro
                     ArrayList custom_steps = new ArrayList();
 
                     // A false result, from a bad warn version or suppression kind, ends the run
-                    // before any step runs. UnityRun then returns normally.
+                    // before any step runs, with exit code 1.
                     if (!ParseArguments(pipeline, context, custom_steps, customLogger != null, out assemblies))
                     {
+                        _exitCodeFromArgumentParsing = 1;
                         return;
                     }
 
@@ -439,11 +440,11 @@ namespace AlreTro
 
             var dependenciesFileBaseName = _linkerOptions.DependenciesFile; // Can be null -> use default base name
             NPath dependenciesFullFilePath = null;
-            // With DumpDependencies on and EnableReport off, the file goes to the Out directory as
+            // With DumpDependencies on and EnableReport off, the file goes to the output directory as
             // "linker-dependencies.xml.gz". Otherwise it goes to the diagnostics directory as
             // "linkreport.xml.gz". A rooted DependenciesFile is used as given, and a relative one
             // is placed under the chosen directory.
-            var dependenciesOutputDirectory = _linkerOptions.DumpDependencies && !_linkerOptions.EnableReport ? _linkerOptions.Out.ToNPath() : context.DiagnosticsOutputDirectory;
+            var dependenciesOutputDirectory = _linkerOptions.DumpDependencies && !_linkerOptions.EnableReport ? context.OutputDirectory.ToNPath() : context.DiagnosticsOutputDirectory;
             var defaultDependenciesFileName = _linkerOptions.DumpDependencies && !_linkerOptions.EnableReport ? "linker-dependencies.xml.gz" : "linkreport.xml.gz";
 
             if (dependenciesFileBaseName == null)

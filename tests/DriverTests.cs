@@ -67,9 +67,16 @@ namespace AlreTro.Tests
         [InlineData("--generate-warnings-suppressions=bad", "error IL1017")]
         public void BadWarningSettingsLogAnErrorAndRunNoStep(string argument, string error)
         {
-            var (_, output, outDir) = Linker.Link(argument);
+            var (exit, output, outDir) = Linker.Link(argument);
+            Assert.Equal(1, exit);
             Assert.Contains(error, output);
             Assert.Empty(Directory.GetFiles(outDir));
+        }
+
+        [Fact]
+        public void DumpDependenciesWithoutOutUsesTheDefaultOutput()
+        {
+            Assert.Equal(0, Linker.Run("--include-public-assembly=" + Linker.Example, "-d", Linker.ExampleDir, "--dump-dependencies").Exit);
         }
 
         [Fact]
