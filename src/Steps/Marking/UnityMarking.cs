@@ -102,11 +102,11 @@ namespace AlreTro.Steps.Marking
             MarkDefaultConstructor(type, UnityDependencyInfo.Todo, type);
             MarkRequirementsForInstantiatedTypes(type);
 
-            foreach (var field in type.Fields.Where(IsFieldSerialized2))
+            foreach (var field in type.Fields.Where(IsFieldSerialized))
                 MarkField(field, UnityDependencyInfo.Todo);
         }
 
-        static private bool IsFieldSerialized2(FieldDefinition field)
+        static private bool IsFieldSerialized(FieldDefinition field)
         {
             // Static fields are never serialized, even when public or marked with an attribute.
             if (field.IsStatic)
