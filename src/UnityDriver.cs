@@ -98,7 +98,7 @@ namespace AlreTro
             {
                 if (_linkerOptions.EnablePause)
                 {
-                    Pauser.Pause((NPath)_linkerOptions.Out);
+                    Pauser.Pause(_linkerOptions.Out);
                 }
 
                 UnityRun(customLogger);
