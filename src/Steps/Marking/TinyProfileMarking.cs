@@ -116,7 +116,7 @@ namespace AlreTro.Steps.Marking
             {
                 var stringDefinition = body.Method.Module.TypeSystem.String.Resolve();
                 MarkType(stringDefinition, UnityDependencyInfo.Todo, stringDefinition);
-                MarkRequirementsForInstantiatedTypes(stringDefinition.Resolve());
+                MarkRequirementsForInstantiatedTypes(stringDefinition);
                 _foundLdstr = true;
             }
         }
