@@ -145,12 +145,12 @@ namespace AlreTro.Steps.Marking
             if (implementors == null)
                 return;
 
-            foreach (var kvp in implementors)
+            foreach (var implementor in implementors)
             {
-                MarkType(kvp.Implementor, UnityDependencyInfo.Todo, kvp.Implementor);
+                MarkType(implementor.Implementor, UnityDependencyInfo.Todo, implementor.Implementor);
                 // Both the type and its interface implementation are marked; keeping only the type
                 // could still let the implementation be stripped.
-                MarkInterfaceImplementation(kvp.InterfaceImplementation, kvp.Implementor);
+                MarkInterfaceImplementation(implementor.InterfaceImplementation, implementor.Implementor);
             }
         }
 
